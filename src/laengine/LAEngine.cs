@@ -347,6 +347,87 @@ namespace LAEngine
 		bool NextMessage();
 	}
 	
+	public delegate void CompletionCallback();
+	public delegate void ButtonAction();
+	public delegate void ClearButtonsAction();
+	
+	/// <summary>Итог боя: "Win" или "Lose"</summary>
+	public class cy
+	{
+		public string Res;
+		
+		public cy(string Res)
+		{
+			this.Res=Res;
+		}
+	}
+	
+	public struct levelGridRecord
+	{
+		public bool CantGet;
+		public IUseObject GridObject;
+		
+		public void Init()
+		{
+			;
+		}
+		
+		public static bool operator==(levelGridRecord a, levelGridRecord b)
+		{
+			return a.CantGet==b.CantGet && a.GridObject==b.GridObject;
+		}
+		
+		public static bool operator!=(levelGridRecord a, levelGridRecord b)
+		{
+			return !(a==b);
+		}
+	}
+	
+	public sealed partial class TileGrid
+	{
+		public levelGridRecord[] NullBasedArray;
+	}
+	
+	/// <summary>16 строк уровня</summary>
+	public sealed class levelGridArr
+	{
+		public TileGrid[] NullBasedArray;
+		
+		public levelGridArr()
+		{
+			NullBasedArray=new TileGrid[16];
+			for (int i=0; i<16; i++)
+			{NullBasedArray[i]=new TileGrid();}
+		}
+		
+		public TileGrid this[int y]
+		{
+			get { return NullBasedArray[y]; }
+		}
+		
+		public levelGridArr Clone()
+		{
+			var tmp=new levelGridArr();
+			
+			for (int i=0; i<16; i++)
+			{tmp.NullBasedArray[i]=NullBasedArray[i].Clone();}
+			return tmp;
+		}
+	}
+	
+	/// <summary>Общие данные игры</summary>
+	public static class LAGD
+	{
+		public static IPlayerWorld Player;
+		public static levelGridArr Grid=new levelGridArr();
+		public static PictureWPF LevelPic;
+		public static PictureWPF backgroundPic;
+		public static PictureWPF DialogRect;
+		public static PictureWPF CombatPic;
+		public static ITransitionPic TransPic;
+		public static IDialogHandler DialogHandler;
+	}
+	
 	public sealed partial class TileGrid : IEnumerable, IEnumerable<levelGridRecord>
 	{
 		public TileGrid()
