@@ -205,6 +205,7 @@ namespace LAEngine
 
 		public static void OpenAbout()
 		{
+			LAGD.TransPic.Show("LITTLE ADVENTURE\nНебольшая ролевая игра: уровни, надписи, предметы и пошаговые бои",3000);
 		}
 
 		public static void ExitGame()
