@@ -23,6 +23,8 @@ namespace LAEngine
       LAEngine.CloseLevel();
       LAGD.Player.Destroy();
       LAGD.Player=null;
+      BattleProcessor.PlayerBattle=null;
+      BattleProcessor.selectedEnemy=null;
       LAGD.backgroundPic.Visible=true;
       LAEngine.DrawMainMenu();
     }

@@ -48,6 +48,14 @@ namespace LAEngine
 			
 			if (LAGD.LevelPic==null) return;
 			LAGD.LevelPic.Destroy();
+			for (int y=0; y<16; y++)
+			{
+				foreach (levelGridRecord item in LAGD.Grid[y])
+				{
+					var cell=item.GridObject as BattleCell;
+					if (item.GridObject!=null && (cell==null || !cell.isCompleted)) item.GridObject.Destroy();
+				}
+			}
 			LAGD.Grid=emptyArr.Clone();
 		}
 
