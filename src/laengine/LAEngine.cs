@@ -8,15 +8,11 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
 using GraphWPF;
-using System.Timers;
 using Newtonsoft.Json.Linq;
-using LAEngine;
-using PABCSystem;
 
 
 namespace LAEngine
 {
-	[Engine]
 	public class LAEngine
 	{
 		public static bool PtInside(double x, double y, ObjectWPF obj)
@@ -242,32 +238,6 @@ namespace LAEngine
 			LAGD.DialogRect.FontColor=Colors.Yellow;
 			LAGD.DialogRect.Visible=false;
 		}
-	}
-
-	public class EngineAttribute : Attribute
-	{}
-}
-
-namespace LAEngine_implementation______
-{
-	[Implementation]
-	public class LAEngine_implementation______
-	{
-		
-	}
-
-	public class ImplementationAttribute : Attribute
-	{}
-}
-
-public class NamespaceCountAttribute : Attribute
-{
-	public string Namespace;
-	public int count;
-	public NamespaceCountAttribute(int count, string name)
-	{
-		this.count=count;
-		Namespace=name;
 	}
 }
 
