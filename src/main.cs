@@ -6,7 +6,7 @@ namespace LAEngine
 {
   public class BattleEndScreen
   {
-    public cy Result;
+    public BattleResult Result;
     public Timers.Timer DelayTimer;
 
     public void InitializeEndScreen()
@@ -149,7 +149,7 @@ namespace LAEngine
 
     public static void EndBattle(String Res)
     {
-      cy result=new cy(Res);
+      BattleResult result=new BattleResult(Res);
       BattleEndScreen endScreen=new BattleEndScreen();
       endScreen.Result=result;
       BattleProcessor.CombatTimer.Stop();

@@ -331,11 +331,11 @@ namespace LAEngine
 	public delegate void ClearButtonsAction();
 	
 	/// <summary>Итог боя: "Win" или "Lose"</summary>
-	public class cy
+	public class BattleResult
 	{
 		public string Res;
 		
-		public cy(string Res)
+		public BattleResult(string Res)
 		{
 			this.Res=Res;
 		}
