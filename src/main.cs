@@ -156,7 +156,7 @@ namespace LAEngine
       BattleProcessor.ProcessTimer.Stop();
       BattleProcessor.Stoptimer=false;
       BattleProcessor.PlayerStep=false;
-      LAGD.Grid[LAGD.Player.GetY].NullBasedArray[LAGD.Player.GetX - 0].GridObject.Destroy();
+      LAGD.Grid[LAGD.Player.GetY].NullBasedArray[LAGD.Player.GetX].GridObject.Destroy();
       endScreen.DelayTimer=new Timers.Timer(1000,endScreen.FinishBattle);
       endScreen.DelayTimer.Start();
     }

@@ -157,7 +157,7 @@ namespace LAEngine
 			{
 				x=(int)entityField[i]["__grid"][0];
 				y=(int)entityField[i]["__grid"][1];
-				item=LAGD.Grid[y].NullBasedArray[x - 0];
+				item=LAGD.Grid[y].NullBasedArray[x];
 				
 				if (entityField[i]["__identifier"].ToString()=="Wall") item.CantGet=true;
 				else if (entityField[i]["__identifier"].ToString()=="SpawnPoint")
@@ -181,7 +181,7 @@ namespace LAEngine
 				}
 				else if (entityField[i]["__identifier"].ToString()=="Armor") item.GridObject=new ArmorPickup(x,y);
 				else if (entityField[i]["__identifier"].ToString()=="Potion") item.GridObject=new PotionPickup(x,y);
-				LAGD.Grid[y].NullBasedArray[x - 0]=item;
+				LAGD.Grid[y].NullBasedArray[x]=item;
 			}
 			LAGD.LevelPic=new PictureWPF(0,0,"data/levels/LALevels/png/"+lname+".png");
 			LAGD.LevelPic.ToBack();

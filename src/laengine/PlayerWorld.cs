@@ -92,7 +92,7 @@ namespace LAEngine
 		public void CheckGridUse()
 		{
 			useRect.Visible = false;
-			IUseObject o = LAGD.Grid[GetY].NullBasedArray[GetX - 0].GridObject;
+			IUseObject o = LAGD.Grid[GetY].NullBasedArray[GetX].GridObject;
 			if (o != null)
 			{
 				if (o is NextLevelCell)
@@ -116,7 +116,7 @@ namespace LAEngine
 			{
 				return;
 			}
-			o = LAGD.Grid[GetY + y].NullBasedArray[GetX + x - 0].GridObject;
+			o = LAGD.Grid[GetY + y].NullBasedArray[GetX + x].GridObject;
 			if(o != null)
 				if (o is MessageCell) useRect.Visible = true;
 		}
@@ -168,7 +168,7 @@ namespace LAEngine
 			this.dir = dir;
 			if (moveTimer != null && moveTimer.Enabled) return;
 
-			if (GetX + x < 0 || GetX + x > 26 || GetY + y < 0 || GetY + y > 15 || LAGD.Grid[GetY + y].NullBasedArray[GetX + x - 0].CantGet)
+			if (GetX + x < 0 || GetX + x > 26 || GetY + y < 0 || GetY + y > 15 || LAGD.Grid[GetY + y].NullBasedArray[GetX + x].CantGet)
 			{
 				sprite.PlayAnim("rotate" + dir);
 			}
@@ -187,7 +187,7 @@ namespace LAEngine
 		public void UseGrid()
 		{
 			if (useRect.Visible == false) return;
-			IUseObject o = LAGD.Grid[GetY].NullBasedArray[GetX - 0].GridObject;
+			IUseObject o = LAGD.Grid[GetY].NullBasedArray[GetX].GridObject;
 			if (o != null && o is NextLevelCell)
 			{
 				o.Use();
@@ -201,7 +201,7 @@ namespace LAEngine
 				else if (dir == "up") y = -1;
 				else if (dir == "down") y = 1;
 				if (GetX + x < 0 || GetX + x > 26 || GetY + y < 0 || GetY + y > 15) return;
-				o = LAGD.Grid[GetY + y].NullBasedArray[GetX + x - 0].GridObject;
+				o = LAGD.Grid[GetY + y].NullBasedArray[GetX + x].GridObject;
 				if(o != null)
 					o.Use();
 			}
