@@ -17,9 +17,7 @@ namespace LAEngine
 	{
 		public static bool PtInside(double x, double y, ObjectWPF obj)
 		{
-			bool result=default(bool);
-			if (x>obj.LeftTop.X && x<obj.RightTop.X && y>obj.LeftTop.Y && y<obj.RightBottom.Y) result=true;
-			return result;
+			return x>obj.LeftTop.X && x<obj.RightTop.X && y>obj.LeftTop.Y && y<obj.RightBottom.Y;
 		}
 
 		public static void ChangePicture(ref PictureWPF from, string too)
@@ -40,8 +38,6 @@ namespace LAEngine
 
 		public static void CloseLevel()
 		{
-			var emptyArr=new levelGridArr();
-			
 			if (LAGD.LevelPic==null) return;
 			LAGD.LevelPic.Destroy();
 			for (int y=0; y<16; y++)
@@ -52,7 +48,7 @@ namespace LAEngine
 					if (item.GridObject!=null && (cell==null || !cell.isCompleted)) item.GridObject.Destroy();
 				}
 			}
-			LAGD.Grid=emptyArr.Clone();
+			LAGD.Grid=new levelGridArr();
 		}
 
 		public static void ChangeLevel(string lname)
@@ -67,11 +63,9 @@ namespace LAEngine
 
 		public static void DrawMainMenu()
 		{
-			LAButton b_continue=default(LAButton),b_startNew=default(LAButton),b_rules=default(LAButton),b_about=default(LAButton),b_exit=default(LAButton);
-			MainMenuButtons l=new MainMenuButtons(b_continue,b_startNew,b_rules,b_about,b_exit);
 			MainMenu p=new MainMenu();
 			
-			p.Buttons=l;
+			p.Buttons=new MainMenuButtons();
 			p.loader=new LALoader("data/userdata.json");
 			p.Buttons.b_continue=new LAButton(32,694,"rect_menu_wide.png","rect_menu_wide_click.png");
 			p.Buttons.b_continue.Text="ПРОДОЛЖИТЬ";
@@ -93,11 +87,9 @@ namespace LAEngine
 
 		public static void DrawConfirmMenu(string text, ButtonAction confirm, ButtonAction cancel)
 		{
-			LAButton b_confirm=default(LAButton),b_cancel=default(LAButton);
-			ConfirmMenuData l=new ConfirmMenuData(b_confirm,b_cancel,confirm,cancel);
 			ConfirmMenu p=new ConfirmMenu();
 			
-			p.Data=l;
+			p.Data=new ConfirmMenuData(null,null,confirm,cancel);
 			p.r_body=new PictureWPF(384,280,"img\\ui\\rect_confirm.png");
 			p.r_body.Text=text;
 			p.r_body=ApplyFontSettings(p.r_body) as PictureWPF;
@@ -111,23 +103,14 @@ namespace LAEngine
 
 		public static string[] LoadSprite(string sname)
 		{
-			string[] result;
-			var size=1;
-			
-			result=new string[size];
-			for (int i=0; i<size; i++) { result[i]=""; }
-			result[0]="img/"+sname+".png";
-			return result;
+			return new string[] {"img/"+sname+".png"};
 		}
 
 		public static string[] LoadSprites(string sname, int count)
 		{
-			string[] result;
-			var c=count;
+			string[] result=new string[count];
 			
-			result=new string[c];
-			for (int i=0; i<c; i++) { result[i]=""; }
-			for (int i=0,last=count - 1; i<=last; i++)
+			for (int i=0; i<count; i++)
 			{
 				result[i]="img/"+sname+(i + 1)+".png";
 			}
@@ -140,12 +123,11 @@ namespace LAEngine
 			var loader=new LALoader("data/levels/LALevels.ldtk");
 			LAGD.TransPic.Show(UnblockPlayer,-1);
 			
-			var levelIndex=-1;
+			int levelIndex;
 			var lastLevel=loader.GetValue<JToken>("$.levels").Count() - 1;
 			for (levelIndex=0; levelIndex<lastLevel; levelIndex++)
 			{
 				if (loader.GetValue<string>("$.levels["+levelIndex+"].identifier")==lname) break;
-				else continue;
 			}
 			var entityField=loader.GetValue<JToken>("$.levels["+levelIndex+"].layerInstances[0].entityInstances");
 			
@@ -153,7 +135,7 @@ namespace LAEngine
 			int x;
 			int y;
 			levelGridRecord item;
-			for (int i=0,last=entityField.Count() - 1; i<=last; i++)
+			for (int i=0; i<entityField.Count(); i++)
 			{
 				x=(int)entityField[i]["__grid"][0];
 				y=(int)entityField[i]["__grid"][1];
@@ -195,8 +177,7 @@ namespace LAEngine
 
 		public static void DrawRulesMenu()
 		{
-			LAButton b_back=default(LAButton),b_prev=default(LAButton),b_next=default(LAButton);
-			NavigationMenu p=new NavigationMenu(b_back,b_next,b_prev);
+			NavigationMenu p=new NavigationMenu();
 			
 			p.b_prev=new LAButton(309,598,"rect_menu_rules_wide.png","rect_menu_rules_wide_click.png");
 			p.b_prev.Text="ПРЕДЫДУЩИЙ";
@@ -382,15 +363,6 @@ namespace LAEngine
 		public TileGrid this[int y]
 		{
 			get { return NullBasedArray[y]; }
-		}
-		
-		public levelGridArr Clone()
-		{
-			var tmp=new levelGridArr();
-			
-			for (int i=0; i<16; i++)
-			{tmp.NullBasedArray[i]=NullBasedArray[i].Clone();}
-			return tmp;
 		}
 	}
 	
