@@ -308,18 +308,6 @@ namespace LAEngine
       }
     }
 
-    public static Timers.Timer ProcessTimerRef
-    {
-      get
-      {
-        return BattleProcessor.ProcessTimer;
-      }
-      set
-      {
-        BattleProcessor.ProcessTimer=value;
-      }
-    }
-
     public static LAButton AttackButton
     {
       get
@@ -368,30 +356,6 @@ namespace LAEngine
       }
     }
 
-    public static PictureWPF EnemyPanelAccessor
-    {
-      get
-      {
-        return BattleProcessor.BattleEnemyPanel;
-      }
-      set
-      {
-        BattleProcessor.BattleEnemyPanel=value;
-      }
-    }
-
-    public static List<IBattleEntity> EnemyListAccessor
-    {
-      get
-      {
-        return BattleProcessor.ListEnemy;
-      }
-      set
-      {
-        BattleProcessor.ListEnemy=value;
-      }
-    }
-
     public static PictureWPF PlayerHPPanelAccessor
     {
       get
@@ -425,30 +389,6 @@ namespace LAEngine
       set
       {
         BattleProcessor.PlayerDamagePanel=value;
-      }
-    }
-
-    public static IBattleEntity PlayerBattleAccessor
-    {
-      get
-      {
-        return BattleProcessor.PPlayerBattle;
-      }
-      set
-      {
-        BattleProcessor.PPlayerBattle=value;
-      }
-    }
-
-    public static Timers.Timer CombatTimerCopy
-    {
-      get
-      {
-        return BattleProcessor.CombatTimer;
-      }
-      set
-      {
-        BattleProcessor.CombatTimer=value;
       }
     }
 
@@ -1115,18 +1055,6 @@ namespace LAEngine
             set
             {
                 this.isCompleted=value;
-            }
-        }
-
-        protected internal LSprite PointAnimAlternate
-        {
-            get
-            {
-                return this.ePointAnim;
-            }
-            set
-            {
-                this.ePointAnim=value;
             }
         }
 

@@ -235,7 +235,7 @@ namespace LAEngine
 			set { point = value; }
 		}
 
-		protected internal PictureWPF UseRectPicturePicture
+		protected internal PictureWPF UseRectPicture
 		{
 			get { return useRect; }
 			set { useRect = value; }
@@ -250,9 +250,6 @@ namespace LAEngine
 		{
 			return position.y;
 		}
-		protected internal RectangleWPF PointRectangleAlt
-			{ get { return point; } set { point = value; } }
-
 		protected internal void OnMoveTimerElapsed()
 		{
 			moveTimer.Stop();
