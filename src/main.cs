@@ -149,9 +149,8 @@ namespace LAEngine
 
     public static void EndBattle(String Res)
     {
-      BattleResult result=new BattleResult(Res);
       BattleEndScreen endScreen=new BattleEndScreen();
-      endScreen.Result=result;
+      endScreen.Result=new BattleResult(Res);
       BattleProcessor.CombatTimer.Stop();
       BattleProcessor.ProcessTimer.Stop();
       BattleProcessor.Stoptimer=false;
@@ -188,7 +187,7 @@ namespace LAEngine
       BattleProcessor.BattleEnemyPanel=LAEngine.ApplyFontSettings(BattleProcessor.BattleEnemyPanel) as PictureWPF;
       foreach(IBattleEntity enemy in BattleProcessor.ListEnemy)
       {
-        BattleProcessor.BattleEnemyPanel.Text=string.Concat(BattleProcessor.BattleEnemyPanel.Text,enemy.Pname+"  |  ");
+        BattleProcessor.BattleEnemyPanel.Text+=enemy.Pname+"  |  ";
       }
       BattleProcessor.BattleEnemyPanel.Text=PABCSystem.PABCSystem.Copy(BattleProcessor.BattleEnemyPanel.Text,1,BattleProcessor.BattleEnemyPanel.Text.Length-5);
       BattleProcessor.PlayerHPPanel=new PictureWPF(167,572,"img\\ui\\hp_bar.png");
@@ -197,7 +196,7 @@ namespace LAEngine
       PictureWPF icon=new PictureWPF(0,0,"img\\ui\\icon_hp.png");
       BattleProcessor.PlayerHPPanel.AddChild(icon,GraphWPF.Alignment.LeftTop);
       BattleProcessor.PlayerHPPanel=LAEngine.ApplyFontSettings(BattleProcessor.PlayerHPPanel) as PictureWPF;
-      BattleProcessor.PlayerHPPanel.Text=string.Concat(BattleProcessor.PPlayerBattle.GetHP,'/')+BattleProcessor.PPlayerBattle.GetMaxHP;
+      BattleProcessor.PlayerHPPanel.Text=BattleProcessor.PPlayerBattle.GetHP+"/"+BattleProcessor.PPlayerBattle.GetMaxHP;
       icon=new PictureWPF(0,0,"img\\ui\\icon_armor.png");
       BattleProcessor.PlayerArmorPanel.AddChild(icon,GraphWPF.Alignment.LeftTop);
       icon=new PictureWPF(0,0,"img\\ui\\icon_damage.png");
@@ -484,15 +483,10 @@ namespace LAEngine
 
     public bool AddAction()
     {
-      Int32 Result=0;
       this.actionPoint+=this.agility;
       if(this.actionPoint>=10)
       {
         this.actionPoint-=10;
-        Result=1;
-      }
-      if(Result==1)
-      {
         return true;
       }
       return false;
@@ -777,7 +771,7 @@ namespace LAEngine
                 this.Death();
                 this.hp=0;
             }
-            BattleProcessor.PlayerHPPanel.Text=string.Concat(this.hp,'/')+this.max_hp;
+            BattleProcessor.PlayerHPPanel.Text=this.hp+"/"+this.max_hp;
         }
     }
 
@@ -936,8 +930,8 @@ namespace LAEngine
           {
             return;
           }
-          var x_dist=PABCSystem.PABCSystem.Round(PABCSystem.PABCSystem.Sqrt(Math.Pow(this.x-LAGD.Player.GetX,2)+Math.Pow(this.y-LAGD.Player.GetY,2)));
-          if(x_dist<2)
+          var distance=PABCSystem.PABCSystem.Round(PABCSystem.PABCSystem.Sqrt(Math.Pow(this.x-LAGD.Player.GetX,2)+Math.Pow(this.y-LAGD.Player.GetY,2)));
+          if(distance<2)
           {
             ePointAnim.Visible=true;
           }
@@ -951,7 +945,7 @@ namespace LAEngine
             LAGD.Player.isBlocked=true;
             LAGD.CombatPic=new PictureWPF(0,0,"data\\levels\\LALevels\\png\\CombatField.png");
             BattleProcessor.EnemyList=new List<IBattleEntity>();
-            for(Int32 i=0,_to=EnemyOnPoint.Length - 1;i<=_to;i++)
+            for(Int32 i=0;i<EnemyOnPoint.Length;i++)
             {
               switch(i+1)
               {
@@ -1084,12 +1078,9 @@ namespace LAEngine
 
         public override void Use()
         {
-        String[] lines;
           if(BattleCell.battleCellCount>0)
           {
-            lines=new String[1];
-            lines[0]="За моей спиной остались противники, я не могу быть небрежным!";
-            LAGD.DialogHandler.StartDialog(lines);
+            LAGD.DialogHandler.StartDialog(new String[] {"За моей спиной остались противники, я не могу быть небрежным!"});
           }
           else
           {
