@@ -20,10 +20,10 @@ namespace LAEngine
 			return x>obj.LeftTop.X && x<obj.RightTop.X && y>obj.LeftTop.Y && y<obj.RightBottom.Y;
 		}
 
-		public static void ChangePicture(ref PictureWPF from, string too)
+		public static void ChangePicture(ref PictureWPF from, string to)
 		{
 			var last=from;
-			from=new PictureWPF(last.LeftTop,too);
+			from=new PictureWPF(last.LeftTop,to);
 			last.Destroy();
 		}
 
@@ -396,9 +396,9 @@ namespace LAEngine
 			return tmp;
 		}
 		
-		internal void set_val(int left, levelGridRecord right)
+		internal void set_val(int index, levelGridRecord value)
 		{
-			NullBasedArray[left]=right;
+			NullBasedArray[index]=value;
 		}
 		
 		public IEnumerator GetEnumerator()

@@ -92,23 +92,23 @@ namespace LAEngine
 		}
 		public void Show(string message, int delay = -1, CompletionCallback p = null)
 		{
-			TransitionMessage d = new TransitionMessage(message);
-			d.Transition = this;
-			TransitionMessageHandler d1 = new TransitionMessageHandler();
-			d1.Message = d;
+			TransitionMessage transitionMessage = new TransitionMessage(message);
+			transitionMessage.Transition = this;
+			TransitionMessageHandler handler = new TransitionMessageHandler();
+			handler.Message = transitionMessage;
 			proc = p;
 			if (LAGD.Player != null) LAGD.Player.isBlocked = true;
 			if (delay != -1)
 			{
-				WPFObjects.WPFObjects.Redraw(d1.ShowMessage);
-				d1.timer = new Timers.Timer(delay, d1.HideAfterDelay);
-				d1.timer.Start();
+				WPFObjects.WPFObjects.Redraw(handler.ShowMessage);
+				handler.timer = new Timers.Timer(delay, handler.HideAfterDelay);
+				handler.timer.Start();
 			}
 			else
 			{
-				WPFObjects.WPFObjects.Redraw(d1.ShowLoadingText);
-				d1.timer = new Timers.Timer(1000, d1.ShowMessageAfterLoading);
-				d1.timer.Start();
+				WPFObjects.WPFObjects.Redraw(handler.ShowLoadingText);
+				handler.timer = new Timers.Timer(1000, handler.ShowMessageAfterLoading);
+				handler.timer.Start();
 			}
 		}
 
