@@ -11,7 +11,6 @@ namespace LAEngine
         public ButtonAction cancel;
         public void Initialize()
         {
-            ;
         }
 
         public ConfirmMenuData(LAButton _b_confirm, LAButton _b_cancel, ButtonAction _confirm, ButtonAction _cancel)

@@ -329,7 +329,6 @@ namespace LAEngine
 		
 		public void Init()
 		{
-			;
 		}
 		
 		public static bool operator==(levelGridRecord a, levelGridRecord b)

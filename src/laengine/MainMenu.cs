@@ -10,7 +10,6 @@ namespace LAEngine
         public LAButton b_exit;
         public void Initialize()
         {
-            ;
         }
 
         public MainMenuButtons(LAButton _b_continue, LAButton _b_startNew, LAButton _b_rules, LAButton _b_about, LAButton _b_exit)
@@ -36,7 +35,6 @@ namespace LAEngine
         public ClearButtonsAction delButtons;
         public void Initialize()
         {
-            ;
         }
 
         public void StartNewGame()

@@ -9,12 +9,10 @@ namespace LAEngine
         public int y;
         public void Initialize()
         {
-            ;
         }
 
         public void Validate()
         {
-            ;
         }
 
         public static bool operator == (GridPoint a, GridPoint b)

@@ -29,7 +29,6 @@ namespace LAEngine
         public Timers.Timer timer;
         public void Initialize()
         {
-            ;
         }
 
         public void ShowMessageAfterLoading()
@@ -76,7 +75,6 @@ namespace LAEngine
 		}
 		public void Initialize()
 		{
-			;
 		}
 
 		public TransitionPic()
